@@ -502,9 +502,11 @@ public class TonyaJobsV : Script
         towTruckBlip.ShowRoute = true;
         createdTowTruckBlip = true;
 
+        // Random objects made in the same moment share a time-based seed, so the spawn point, the
+        // model and the window all come from this one generator.
         Random rnd = new Random();
 
-        Random rndSpawnPoint = new Random();
+        Random rndSpawnPoint = rnd;
         Vector3 randSpawnPoint = spawnPoints[rndSpawnPoint.Next(0, spawnPoints.Length)];
 
         // The rotation comes from the point that was picked, so the car gets the tilt recorded for
@@ -522,7 +524,7 @@ public class TonyaJobsV : Script
             // The wreck cannot be driven, so it has to be towed.
             v.IsDriveable = false;
 
-            Random rndWin = new Random();
+            Random rndWin = rnd;
 
             // Next(0, 3) yields 0 to 2, so one of the first three VehicleWindow values is smashed.
             v.SmashWindow((VehicleWindow)rndWin.Next(0, 3));
