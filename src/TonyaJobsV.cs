@@ -506,8 +506,7 @@ public class TonyaJobsV : Script
         // model and the window all come from this one generator.
         Random rnd = new Random();
 
-        Random rndSpawnPoint = rnd;
-        Vector3 randSpawnPoint = spawnPoints[rndSpawnPoint.Next(0, spawnPoints.Length)];
+        Vector3 randSpawnPoint = spawnPoints[rnd.Next(0, spawnPoints.Length)];
 
         // The rotation comes from the point that was picked, so the car gets the tilt recorded for
         // that spot rather than an unrelated random one.
@@ -524,10 +523,8 @@ public class TonyaJobsV : Script
             // The wreck cannot be driven, so it has to be towed.
             v.IsDriveable = false;
 
-            Random rndWin = rnd;
-
             // Next(0, 3) yields 0 to 2, so one of the first three VehicleWindow values is smashed.
-            v.SmashWindow((VehicleWindow)rndWin.Next(0, 3));
+            v.SmashWindow((VehicleWindow)rnd.Next(0, 3));
 
         }
         catch
